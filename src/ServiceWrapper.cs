@@ -64,3 +64,44 @@ namespace KNmAusenBD.ServiceReference {
         int EnviarCorreo(object[] pDataIn, out object[] pDataOut, out string pStError);
     }
 }
+
+namespace KactusDiscovery {
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using System.ServiceModel;
+    using System.ServiceModel.Description;
+
+    // Opens the session channel to the service valueB at the server's base address valueA
+    public class ServiceWrapper<T> {
+
+        public T Channel { get; }
+
+        public ServiceWrapper(string valueA, string valueB) {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB));
+            KnownTypesBehavior.Apply(factory.Endpoint.Contract);
+            Channel = factory.CreateChannel();
+        }
+    }
+
+    // Mono builds the serializers of a synchronous operation without the operation's
+    // known types (object[]); this behavior hands them in, to the client and the server alike.
+    public class KnownTypesBehavior : DataContractSerializerOperationBehavior {
+
+        private OperationDescription operation;
+
+        public KnownTypesBehavior(OperationDescription operation) : base(operation) {
+            this.operation = operation;
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes) {
+            return base.CreateSerializer(type, name, ns, operation.KnownTypes);
+        }
+
+        public static void Apply(ContractDescription contract) {
+            foreach (OperationDescription operation in contract.Operations) {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesBehavior(operation));
+            }
+        }
+    }
+}
