@@ -27,11 +27,6 @@ namespace KNmAusenWCF
                 proveedores.Add(ProviderName);
         }
 
-        static bool Vacio(object[] datos)
-        {
-            return datos == null || datos.Length == 0 || string.IsNullOrEmpty(datos[0] as string);
-        }
-
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Usar(ProviderName);
@@ -79,16 +74,10 @@ namespace KNmAusenWCF
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            pDataOUT = null;
-            if (Vacio(pDataIN))
-            {
-                pStError = "Usuario requerido";
-                return 1;
-            }
-            logueado = true;
-            pDataOUT = pDataIN;
-            pStError = "";
-            return 0;
+            int ret = Responder(pDataIN, out pDataOUT, out pStError, "Usuario requerido");
+            if (ret == 0)
+                logueado = true;
+            return ret;
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
@@ -132,19 +121,21 @@ namespace KNmAusenWCF
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
+            Validar();
             return Responder(pDataIN, out pDataOUT, out pStError, "Sentencia SQL vacía");
         }
 
         public int EnviarCorreo(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
+            Validar();
             return Responder(pDataIn, out pDataOut, out pStError, "Destinatario vacío");
         }
 
+        // Echoes pDataIN, or answers 1 with error when its first item is empty
         int Responder(object[] pDataIN, out object[] pDataOUT, out string pStError, string error)
         {
-            Validar();
             pDataOUT = null;
-            if (Vacio(pDataIN))
+            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string))
             {
                 pStError = error;
                 return 1;
