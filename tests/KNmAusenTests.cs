@@ -183,7 +183,7 @@ namespace KNmAusenBD.Tests
             Login();
             Reiniciar();
             string error;
-            Assert.Equal(0, Login("admin", out dataOut, out error));
+            Assert.Equal(1, Login("admin", out dataOut, out error));
             Assert.NotEmpty(error);
         }
 
