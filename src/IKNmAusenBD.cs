@@ -8,7 +8,7 @@ namespace KNmAusenBD
 	[ComVisible(true)]
 	public interface IKNmAusen
 	{
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStDireccion, string pStServicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();

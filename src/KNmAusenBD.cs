@@ -13,8 +13,8 @@ namespace KNmAusenBD
         object g_data_out;
 
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_direccion;
+        string g_servicio;
 
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -260,15 +260,15 @@ namespace KNmAusenBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_direccion, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) ==1) 
                 throw new COMException(g_Txterror);
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStDireccion, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServiceContract>(valueA, valueB).Channel;
+            g_direccion = pStDireccion;
+            g_servicio = pStServicio;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServiceContract>(pStDireccion, pStServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -71,13 +71,13 @@ namespace KactusDiscovery {
     using System.ServiceModel;
     using System.ServiceModel.Description;
 
-    // Opens the session channel to the service valueB at the server's base address valueA
+    // Opens the session channel to the service servicio at the server's base address direccion
     public class ServiceWrapper<T> {
 
         public T Channel { get; }
 
-        public ServiceWrapper(string valueA, string valueB) {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(valueA + "/" + valueB));
+        public ServiceWrapper(string direccion, string servicio) {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(direccion + "/" + servicio));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
