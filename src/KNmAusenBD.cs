@@ -72,7 +72,7 @@ namespace KNmAusenBD
             if (Params is DBNull)
                 Params = "";
             object[] ps;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 ps = (Object[])Params;
             else
             {
@@ -451,8 +451,7 @@ namespace KNmAusenBD
             try
             {
                 Object[] dataIN = (Object[])pDataIN;
-                int Ret = com.GenerarRMT(dataIN);
-                return Ret;
+                return com.GenerarRMT(dataIN);
             }
             catch (FaultException e)
             {
